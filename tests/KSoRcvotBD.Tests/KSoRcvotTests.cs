@@ -82,7 +82,18 @@ namespace KSoRcvotBD.Tests
         public void ActualizarSalidas_llega_al_servidor()
         {
             Ingresar();
-            bridge.ActualizarSalidas("NM001");
+            TextWriter consola = Console.Out;
+            StringWriter salida = new StringWriter();
+            Console.SetOut(salida);
+            try
+            {
+                bridge.ActualizarSalidas("NM001");
+            }
+            finally
+            {
+                Console.SetOut(consola);
+            }
+            Assert.Contains("El usuario ana salio del programa NM001", salida.ToString());
         }
 
         [Fact]
