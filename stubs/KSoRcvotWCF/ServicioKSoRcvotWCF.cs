@@ -31,7 +31,7 @@ namespace KSoRcvotWCF
         public static ServiceHost Abrir(int puerto)
         {
             ServiceHost host = new ServiceHost(typeof(ServicioKSoRcvotWCF));
-            host.AddServiceEndpoint(typeof(IKSoRcvotWCF), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + puerto + "/KSoRcvotWCF");
+            host.AddServiceEndpoint(typeof(IKSoRcvotWCF), new NetTcpBinding(SecurityMode.Transport), "net.tcp://localhost:" + puerto + "/KSoRcvotWCF");
             host.Open();
             return host;
         }

@@ -2,6 +2,9 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using System.Text;
@@ -52,6 +55,30 @@ namespace KSoRcvotBD.Tests
             object paquete = bridge.AS_GetRecords(proveedor, cantidad, out int leidos, 0, comando, ref parametros, ref owner);
             Assert.Equal("", parametros);
             return leidos + ":" + Encoding.UTF8.GetString((byte[])paquete);
+        }
+
+        // Canal que entrega la llamada al servidor y luego la da por vencida, como un TimeoutException tras aplicarla.
+        class CanalVencido : RealProxy
+        {
+            readonly object canal;
+
+            public CanalVencido(Type tipo, object canal) : base(tipo)
+            {
+                this.canal = canal;
+            }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                IMethodCallMessage llamada = (IMethodCallMessage)msg;
+                llamada.MethodBase.Invoke(canal, llamada.Args);
+                return new ReturnMessage(new TimeoutException(), llamada);
+            }
+        }
+
+        void VencerTiempo()
+        {
+            FieldInfo com = typeof(KSoRcvot).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance);
+            com.SetValue(bridge, new CanalVencido(com.FieldType, com.GetValue(bridge)).GetTransparentProxy());
         }
 
         [Fact]
@@ -117,6 +144,8 @@ namespace KSoRcvotBD.Tests
             Ingresar();
             Assert.Equal(0, bridge.EjecutarSQL(new object[] { "SELECT 1", 7 }, out object datos, out string error));
             Assert.Equal(new object[] { "SELECT 1", 7 }, (object[])datos);
+            VencerTiempo();
+            Assert.Throws<COMException>(() => bridge.EjecutarSQL(new object[] { "SELECT 1" }, out datos, out error));
         }
 
         [Fact]
@@ -125,6 +154,9 @@ namespace KSoRcvotBD.Tests
             Ingresar();
             Aplicar("uno", "dos", "tres");
             Assert.Equal("2:uno\ndos", Leer(2, "", new object[] { "p" }));
+            VencerTiempo();
+            Assert.Throws<COMException>(() => Aplicar("cuatro"));
+            Assert.Equal("4:uno\ndos\ntres\ncuatro", Leer(-1, "", ""));
         }
 
         [Fact]
@@ -186,10 +218,8 @@ namespace KSoRcvotBD.Tests
             Aplicar("uno");
             host.Close();
             host = ServicioKSoRcvotWCF.Abrir(puerto);
-            Assert.Equal(0, bridge.EjecutarSQL(new object[] { "SELECT 1" }, out object datos, out string error));
-            host.Close();
-            host = ServicioKSoRcvotWCF.Abrir(puerto);
             Assert.Equal("1:uno", Leer(-1, "", ""));
+            Assert.Equal(0, bridge.EjecutarSQL(new object[] { "SELECT 1" }, out object datos, out string error));
         }
 
         [Fact]

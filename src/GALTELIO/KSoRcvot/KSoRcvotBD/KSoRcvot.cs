@@ -70,11 +70,7 @@ namespace KSoRcvotBD
             catch (TimeoutException ex)
             {
                 InicializaServer();
-                object result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out   ErrorCount, ref OwnerData);
-                if (result == null)
-                    return System.DBNull.Value;
-                else
-                    return result;
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -494,10 +490,7 @@ namespace KSoRcvotBD
             catch (TimeoutException ex)
             {
                 InicializaServer();
-                object[] NData = (object[])pDataIN;
-                Int32 Result = com.EjecutarSQL(NData, out object[] ObjResult, out pStError);
-                pDataOUT = ObjResult;
-                return Result;
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

@@ -9,7 +9,7 @@ namespace KactusDiscovery
         public ServiceWrapper(string valueA, string valueB)
         {
             string direccion = "net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name.Substring(1);
-            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress(direccion));
+            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.Transport), new EndpointAddress(direccion));
             Channel = factory.CreateChannel();
         }
     }
