@@ -9,7 +9,7 @@ namespace KSoRcvotBD
     [Guid("BB4C7DC8-1C79-4A34-AB45-29C1A267F0EE")]
     public interface IAppServerBridge
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string pStServidor, string pStPuerto);
 
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
 
@@ -39,8 +39,8 @@ namespace KSoRcvotBD
         object g_data_in;
         object g_data_out;
         string g_Txterror;
-        string g_valueA;
-        string g_valueB;
+        string g_servidor;
+        string g_puerto;
 
         private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
@@ -504,16 +504,16 @@ namespace KSoRcvotBD
         }
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_puerto);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new COMException(g_Txterror);
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string pStServidor, string pStPuerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            KactusDiscovery.ServiceWrapper<IKSoRcvotWCF> temp = new KactusDiscovery.ServiceWrapper<IKSoRcvotWCF>(valueA, valueB);
+            g_servidor = pStServidor;
+            g_puerto = pStPuerto;
+            KactusDiscovery.ServiceWrapper<IKSoRcvotWCF> temp = new KactusDiscovery.ServiceWrapper<IKSoRcvotWCF>(pStServidor, pStPuerto);
             com = temp.Channel;
         }
 
