@@ -417,9 +417,7 @@ namespace KSoRcvotBD
         {
             try
             {
-                object[] NData = (object[])pDataIN;
-                Int32 Result = com.GenerarRMT(NData);
-                return Result;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -444,8 +442,7 @@ namespace KSoRcvotBD
         {
             try
             {
-                object[] NData = (object[])pDataIN;
-                com.AsignaEmpresa(NData);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -513,8 +510,7 @@ namespace KSoRcvotBD
         {
             g_servidor = pStServidor;
             g_puerto = pStPuerto;
-            KactusDiscovery.ServiceWrapper<IKSoRcvotWCF> temp = new KactusDiscovery.ServiceWrapper<IKSoRcvotWCF>(pStServidor, pStPuerto);
-            com = temp.Channel;
+            com = new KactusDiscovery.ServiceWrapper<IKSoRcvotWCF>(pStServidor, pStPuerto).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)
